@@ -174,8 +174,8 @@ namespace KMLReduce.Managers
             // if the denominator is close to zero, the end and starting points are the same and we'll just return the spherical distance between the
             // compared point and the point that's identical - since they're the same.
 
-            if (denominator < 1E-20)
-            { // this is balanced to prevent miscalculations for sharp angles that could be insanely close to zero. 
+            if (denominator < 1E-14)
+            { // rounding leaves a few times 1E-16 for equal end points; 1E-14 catches those and only segments under about a metre.
                 // we trust that the closest point is one of the test location.
                 Double cos_PointDistance = sin_nLat * sin_pLat + cos_nLat * cos_pLat * (cos_nLon * cos_pLon + sin_nLon * sin_pLon);
                 // 6371030 m is used as Earth's radius here and below, so the tolerance is in
@@ -197,11 +197,11 @@ namespace KMLReduce.Managers
         }
 
         /// <summary>
-        /// Unused.
+        /// Gets the distance in meters from Point to the line through Point1 and Point2.
         /// </summary>
         public static double PerpendicularDistance(MapPoint Point1, MapPoint Point2, MapPoint Point)
         {
-            return 0;
+            return GetDistance(Point, Point1, Point2);
         }
 
         /// <summary>
