@@ -60,7 +60,7 @@ namespace KMLReduce.Managers
                         preview = "File contents: \n" + preview + "\nTruncated... ";
                     }
 
-                    throw new ArgumentException(@"The file """ + filePath + @""" does not appear to contain any criticial information about the location of its root element.\n\n", new InvalidDataException(preview) );
+                    throw new ArgumentException(@"The file """ + filePath + "\" does not appear to contain any criticial information about the location of its root element.\n\n", new InvalidDataException(preview) );
                 }
 
                 progressContext.UpdateSubStatus("Preparing to Find Polygons...");
