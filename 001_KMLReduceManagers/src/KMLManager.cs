@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Globalization;
 using KMLReduce.Repository.Concrete;
 using System.Xml.XPath;
 using SharpKml.Dom;
@@ -126,8 +127,9 @@ namespace KMLReduce.Managers
                         }
 
                         // Markup coordinates are longitude, latitude, altitude, the reverse of
-                        // MapPoint's order. Numbers are formatted with the current culture.
-                        replacementPolygon += point.Longitude + "," + point.Latitude + "," + point.Altitude;
+                        // MapPoint's order. Numbers are formatted with the invariant culture, since
+                        // the comma separates them.
+                        replacementPolygon += point.Longitude.ToString(CultureInfo.InvariantCulture) + "," + point.Latitude.ToString(CultureInfo.InvariantCulture) + "," + point.Altitude.ToString(CultureInfo.InvariantCulture);
                     }
 
                     // replace it within the input file's copy of the polygon
@@ -167,10 +169,9 @@ namespace KMLReduce.Managers
                                                     if (iter++ == cur)
                                                     {
                                                         String replacement = fileContents.Substring(i, fin - i);
-                                                        // Replace swaps every occurrence of that exact text,
-                                                        // so polygons with identical coordinate lists are
-                                                        // all changed together.
-                                                        fileContents = fileContents.Replace(replacement, replacementPolygon);
+                                                        // Only this block is swapped, so the same text
+                                                        // elsewhere in the file is left as it was.
+                                                        fileContents = fileContents.Remove(i, replacement.Length).Insert(i, replacementPolygon);
                                                         break;
                                                     }
                                                 }

@@ -41,14 +41,16 @@ namespace KMLReduce.Managers
             pointIndexsToKeep.Add(lastPoint);
 
             // find the last point - because we could be wrapping our polygon over again.
-            while (Points[firstPoint].Equals(Points[lastPoint])) // in the event an operation wraps the kml image again to compensate for edge cases
+            while (lastPoint > firstPoint && Points[firstPoint].Equals(Points[lastPoint])) // in the event an operation wraps the kml image again to compensate for edge cases
             {
                 // A closed ring repeats its first point at the end, and a segment from a point to
                 // itself has no direction. The end index is therefore moved back to the last point
-                // that differs from the start. The loop has no lower bound, so a list whose points
-                // all equal the first would run past index 0.
+                // that differs from the start, and is kept below. It stops at the first point.
                 --lastPoint;
             }
+
+            if (!pointIndexsToKeep.Contains(lastPoint))
+                pointIndexsToKeep.Add(lastPoint);
 
             //The first and the last point cannot be the same
             try

@@ -48,6 +48,20 @@ namespace KMLReduce.Tests
         }
 
         [Fact]
+        public void OnlyThePolygonsOwnListIsSwappedWithPointDecimals()
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            String input = TempPath("in.kml");
+            String output = TempPath("out.kml");
+            String line = "<Placemark><LineString><coordinates>" + Reducible + "</coordinates></LineString></Placemark>\n</Document>";
+            File.WriteAllText(input, Kml("<kml>", Reducible).Replace("</Document>", line));
+
+            KMLManager.ReduceKML(input, output, 10, 0, new ConsoleProgressContext());
+
+            Assert.Equal(Kml("<kml>", Reduced).Replace("</Document>", line), File.ReadAllText(output));
+        }
+
+        [Fact]
         public void TextThatIsNotKmlThrowsWithItsPreview()
         {
             String input = TempPath("in.kml");

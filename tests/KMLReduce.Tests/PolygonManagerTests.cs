@@ -43,6 +43,15 @@ namespace KMLReduce.Tests
         }
 
         [Fact]
+        public void RingClosedByItsFirstPointKeepsItsLastCorner()
+        {
+            MapPoint start = new MapPoint(37, -122, 0);
+            List<MapPoint> ring = new List<MapPoint> { start, new MapPoint(37, -121.995, 0), new MapPoint(37, -121.99, 0), new MapPoint(37.01, -121.99, 0), new MapPoint(37.01, -122, 0), start };
+
+            Assert.Equal(new[] { ring[0], ring[2], ring[3], ring[4], ring[5] }, PolygonManager.DouglasPeuckerReduction(ring, 10));
+        }
+
+        [Fact]
         public void PointsWithinToleranceAreDroppedAndAFartherOneKept()
         {
             List<MapPoint> run = new List<MapPoint>();
