@@ -168,10 +168,9 @@ namespace KMLReduce.Managers
                                                 {
                                                     if (iter++ == cur)
                                                     {
-                                                        String replacement = fileContents.Substring(i, fin - i);
                                                         // Only this block is swapped, so the same text
                                                         // elsewhere in the file is left as it was.
-                                                        fileContents = fileContents.Remove(i, replacement.Length).Insert(i, replacementPolygon);
+                                                        fileContents = fileContents.Remove(i, fin - i).Insert(i, replacementPolygon);
                                                         break;
                                                     }
                                                 }

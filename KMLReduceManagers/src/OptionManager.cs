@@ -38,9 +38,9 @@ namespace KMLReduce.Managers
             // Returns defaults when nothing is stored yet. Only the first stored entry is ever
             // used.
             Option option = new Option();
-            List<Option> options = _repository.GetAll().ToList<Option>();
+            List<Option> options = _repository.GetAll().ToList();
 
-            if(options.Count() > 0 ) // should never be null.
+            if(options.Count > 0 ) // should never be null.
             {
                 option = options[0];
             }

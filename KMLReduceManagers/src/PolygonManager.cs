@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using KMLReduce.Types;
-using KMLReduce.Types;
 using System.Diagnostics;
 
 namespace KMLReduce.Managers
@@ -212,7 +211,6 @@ namespace KMLReduce.Managers
         /// </summary>
         public static Double DistanceBetweenLocations(Double Lat1, Double Long1, Double Lat2, Double Long2)
         {
-            Double dist = Double.MinValue;
             // 0.017453292519943295 is pi/180, for degrees to radians.
             Double convLat1 = Lat1 * 0.017453292519943295;
             Double convLong1 = Long1 * 0.017453292519943295;
@@ -224,8 +222,7 @@ namespace KMLReduce.Managers
             Double d = 2.0 * Math.Asin(Math.Sqrt(a));
             // Result in kilometres with a radius of 6376.5, which differs from the 6371030 m used
             // in GetDistance.
-            dist = 6376.5 * d;
-            return dist;
+            return 6376.5 * d;
         }
     }
 }
