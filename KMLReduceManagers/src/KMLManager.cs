@@ -201,14 +201,14 @@ namespace KMLReduce.Managers
         {
             // parse out kml namespaces
             String fileLower = fileContents.ToLower();
-            int fixIndex = fileLower.IndexOf("<kml");
-            if (fixIndex != -1)
+            int kmlTagStart = fileLower.IndexOf("<kml");
+            if (kmlTagStart != -1)
             {
-                int fixIndex2 = fileLower.IndexOf(">", fixIndex);
-                if (fixIndex2 != -1)
+                int kmlTagEnd = fileLower.IndexOf(">", kmlTagStart);
+                if (kmlTagEnd != -1)
                 {
-                    fixIndex2++;
-                    string oldTag = fileContents.Substring(fixIndex, fixIndex2 - fixIndex);
+                    kmlTagEnd++;
+                    string oldTag = fileContents.Substring(kmlTagStart, kmlTagEnd - kmlTagStart);
                     string newFile = fileContents.Replace(oldTag, "<kml>"); // updates the regular file in memory
                     using (var s = new MemoryStream()) // duplicate the updated file in memory
                     {
